@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
@@ -117,7 +118,7 @@ namespace Dalrifen.Tests
 
     private static int Colours(Bitmap bitmap, Rectangle cell)
     {
-      System.Collections.Generic.HashSet<Color> colours = new System.Collections.Generic.HashSet<Color>();
+      HashSet<Color> colours = new HashSet<Color>();
       for (int x = cell.Left + 2; x < cell.Right - 2; x++)
       {
         for (int y = cell.Top + 2; y < cell.Bottom - 2; y++)
