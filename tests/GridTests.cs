@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using Dalrifen;
 using Dalrifen.JobReady;
@@ -25,6 +26,11 @@ namespace Dalrifen.Tests
     public void MoveRow(int from, int to)
     {
       this.MoveRowToIndex(this.Rows[from], to);
+    }
+
+    public void Press(int x, int y)
+    {
+      this.OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
     }
 
     public void MoveAndClick(int column, int row, int x)
@@ -54,6 +60,13 @@ namespace Dalrifen.Tests
       grid.MoveRow(0, 2);
       Assert.Equal(new object[] { "b", "c", "a" }, new[] { grid.Rows[0].Cells[0].Value, grid.Rows[1].Cells[0].Value, grid.Rows[2].Cells[0].Value });
       Assert.True(grid.Rows[2].Selected);
+
+      // A press on the empty area after one on a selected row's header leaves nothing to drag.
+      Rectangle row = grid.GetRowDisplayRectangle(2, false);
+      grid.Press(row.X + 5, row.Y + 5);
+      grid.Press(row.X + 50, grid.Height - 5);
+      FieldInfo dragStart = typeof(DragDropDataGridView).GetField("DragDropRectangle", BindingFlags.NonPublic | BindingFlags.Instance);
+      Assert.Equal(Rectangle.Empty, dragStart.GetValue(grid));
       grid.Form.Close();
     }
 

@@ -40,6 +40,11 @@ namespace Dalrifen.JobReady
           this.DragDropRectangle = Rectangle.Empty;
         }
       }
+      else
+      {
+        // So does pressing a header or the empty area, so no earlier row is dragged from there.
+        this.DragDropRectangle = Rectangle.Empty;
+      }
     }
 
     protected override void OnMouseMove(MouseEventArgs e)
