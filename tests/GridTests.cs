@@ -61,6 +61,11 @@ namespace Dalrifen.Tests
       Assert.Equal(new object[] { "b", "c", "a" }, new[] { grid.Rows[0].Cells[0].Value, grid.Rows[1].Cells[0].Value, grid.Rows[2].Cells[0].Value });
       Assert.True(grid.Rows[2].Selected);
 
+      // A drop onto the uncommitted new row makes the row the last one.
+      grid.MoveRow(0, 3);
+      Assert.Equal(new object[] { "c", "a", "b" }, new[] { grid.Rows[0].Cells[0].Value, grid.Rows[1].Cells[0].Value, grid.Rows[2].Cells[0].Value });
+      Assert.True(grid.Rows[2].Selected);
+
       // A press on the empty area after one on a selected row's header leaves nothing to drag.
       Rectangle row = grid.GetRowDisplayRectangle(2, false);
       grid.Press(row.X + 5, row.Y + 5);
@@ -87,6 +92,9 @@ namespace Dalrifen.Tests
       Assert.Equal("c", grid.Rows[0].Cells[0].Value);
       Assert.Equal("a", grid.Rows[1].Cells[0].Value);
       Assert.True(grid.Rows[0].Selected);
+      grid.MoveRow(0, 3);
+      Assert.Equal("c", table.Rows[2]["name"]);
+      Assert.True(grid.Rows[2].Selected);
       grid.Form.Close();
     }
 

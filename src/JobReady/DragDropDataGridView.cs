@@ -127,6 +127,11 @@ namespace Dalrifen.JobReady
     /// </summary>
     protected internal void MoveRowToIndex(DataGridViewRow row, int index)
     {
+      // A row dropped onto the uncommitted new row goes just above it, as the last row.
+      if (index != -1 && index == this.NewRowIndex)
+      {
+        index--;
+      }
       if (this.DataSource == null)
       {
         this.Rows.Remove(row);
