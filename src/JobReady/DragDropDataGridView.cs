@@ -165,6 +165,7 @@ namespace Dalrifen.JobReady
       {
         Pen pen = new Pen(Color.Red, 1.0f);
         e.Graphics.DrawLine(pen, e.RowBounds.Left, e.RowBounds.Top, e.RowBounds.Right, e.RowBounds.Top);
+        pen.Dispose();
       }
     }  
   }
