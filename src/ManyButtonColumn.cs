@@ -190,9 +190,10 @@ namespace Dalrifen
             return -1;
          }
          // Width is split the same way as in Paint, so the hit index matches the button drawn. A
-         // location past the last whole button can give an index equal to NumberOfButtons.
+         // location in the leftover pixels past the last whole button is on no button and gives -1.
          int btnWidth = this.GetSize(this.RowIndex).Width / this.NumberOfButtons;
-         return location.X / btnWidth;
+         int index = location.X / btnWidth;
+         return index < this.NumberOfButtons ? index : -1;
       }
 
       protected override void OnMouseDown(DataGridViewCellMouseEventArgs e)
