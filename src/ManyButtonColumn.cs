@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using System.Windows.Forms.VisualStyles;
 using System.Drawing;
 using System.Collections.Generic;
 
@@ -110,12 +111,12 @@ namespace Dalrifen
                // One pixel shorter, so the button does not cover the bottom border.
                btnBounds.Height -= 1;
 
-               System.Windows.Forms.VisualStyles.PushButtonState state = System.Windows.Forms.VisualStyles.PushButtonState.Normal;
+               PushButtonState state = PushButtonState.Normal;
                if (i == this.HotButton)
                {
                   if ( this.MouseIsDown )
                   {
-                     state = System.Windows.Forms.VisualStyles.PushButtonState.Pressed;
+                     state = PushButtonState.Pressed;
                   }
                }
 
@@ -132,17 +133,17 @@ namespace Dalrifen
                      box2.X += (btnBounds.Width - box2.Width)/2 + 1;
                      box2.Y += (btnBounds.Height - box2.Height)/2 + 1;
 
-                     System.Windows.Forms.ButtonRenderer.DrawButton(graphics, btnBounds, image, box2, false, state);
+                     ButtonRenderer.DrawButton(graphics, btnBounds, image, box2, false, state);
                   }
                else if ( col.ButtonLabels.Count > i )
                {
                   var caption = col.ButtonLabels[i];
-                  System.Windows.Forms.ButtonRenderer.DrawButton(graphics, btnBounds, caption, Control.DefaultFont, false, state);
+                  ButtonRenderer.DrawButton(graphics, btnBounds, caption, Control.DefaultFont, false, state);
                
                }
                else
                {
-                  System.Windows.Forms.ButtonRenderer.DrawButton(graphics, btnBounds, state);
+                  ButtonRenderer.DrawButton(graphics, btnBounds, state);
                }
             }
          }
