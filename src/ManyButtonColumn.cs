@@ -126,14 +126,14 @@ namespace Dalrifen
                      var image = col.ButtonImages.Images[i];
                      GraphicsUnit u = graphics.PageUnit;
                      var box = image.GetBounds(ref u);
-                     var box2 = new Rectangle(0,0, (int)box.Width, (int)box.Height);
-                     box2.Location = btnBounds.Location;
+                     var imageBounds = new Rectangle(0,0, (int)box.Width, (int)box.Height);
+                     imageBounds.Location = btnBounds.Location;
 
                      // Centres the image in the button, then shifts it one pixel down and right.
-                     box2.X += (btnBounds.Width - box2.Width)/2 + 1;
-                     box2.Y += (btnBounds.Height - box2.Height)/2 + 1;
+                     imageBounds.X += (btnBounds.Width - imageBounds.Width)/2 + 1;
+                     imageBounds.Y += (btnBounds.Height - imageBounds.Height)/2 + 1;
 
-                     ButtonRenderer.DrawButton(graphics, btnBounds, image, box2, false, state);
+                     ButtonRenderer.DrawButton(graphics, btnBounds, image, imageBounds, false, state);
                   }
                else if ( col.ButtonLabels.Count > i )
                {
