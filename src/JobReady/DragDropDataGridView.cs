@@ -142,12 +142,11 @@ namespace Dalrifen.JobReady
       {
         // Datasource is bound, move the underlying data row
         DataRowView drv = row.DataBoundItem as DataRowView;
-        object[] ia = drv.Row.ItemArray;
 
         DataRow dr = drv.Row.Table.NewRow();
         // The values are copied into a new DataRow because a row removed from a table cannot be
         // inserted back as the same object.
-        dr.ItemArray = ia;
+        dr.ItemArray = drv.Row.ItemArray;
 
         drv.Row.Table.Rows.Remove(drv.Row);
         drv.Row.Table.Rows.InsertAt(dr, index);
